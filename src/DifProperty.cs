@@ -1,0 +1,9 @@
+public enum DifProperty {
+    SPEED,
+    SPEED_AROUND_CORNER,
+    RISKY_OBSTACLE_COUNT,
+    ANGLE_MIN,
+    PICKUP_DISTANCE,
+    OIL_WEAR_OFF,
+    FOREST_DENSITY
+}
