@@ -186,8 +186,7 @@ public class CarBehavior : MonoBehaviour {
         if (canMove) {
             if (Input.GetKey(right)) {
                 // Turn rate ramps up by 5 per step to a cap of 70, then winds down by 4 per step
-                // after release. Starting from 70, the winding goes 66, 62 … 2, -2, so the last
-                // step turns slightly the other way before the counter resets to 0.
+                // after release, stopping at 0.
                 if (turnRightCounter < 70) {
                     turnRightCounter += 5;
                 }
@@ -195,7 +194,7 @@ public class CarBehavior : MonoBehaviour {
                 transform.Rotate(new Vector3(0.0f, turnSpeed * Time.fixedDeltaTime * turnRightCounter, 0.0f));
             }
             else if (turnRightCounter > 0) {
-                turnRightCounter -= 4;
+                turnRightCounter = Math.Max(turnRightCounter - 4, 0);
                 transform.Rotate(new Vector3(0.0f, turnSpeed * Time.fixedDeltaTime * turnRightCounter, 0.0f));
             }
             else {
@@ -211,7 +210,7 @@ public class CarBehavior : MonoBehaviour {
                 transform.Rotate(new Vector3(0.0f, -turnSpeed * Time.fixedDeltaTime * turnLeftCounter, 0.0f));
             }
             else if (turnLeftCounter > 0) {
-                turnLeftCounter -= 4;
+                turnLeftCounter = Math.Max(turnLeftCounter - 4, 0);
                 transform.Rotate(new Vector3(0.0f, -turnSpeed * Time.fixedDeltaTime * turnLeftCounter, 0.0f));
             }
             else {

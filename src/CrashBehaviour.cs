@@ -28,12 +28,12 @@ public class CrashBehaviour : MonoBehaviour {
         var aiCarBehavior = GetComponent<AICarBehavior>();
         if (!aiCarBehavior.Play) return;
 
-        // Each player in turn sets the AI enabled flag, so the last player in the list decides it.
-        // A player close by earlier in the list can be overridden by a later one that is far away.
+        // The first player in reach is chased and keeps the AI disabled; with none in reach it drives on.
         foreach (var player in players) {
             if (gameObject.GetDistance(player) < detectionRadius) {
                 aiCarBehavior.enabled = false;
                 Crash(player);
+                break;
             }
             else {
                 aiCarBehavior.enabled = true;

@@ -93,9 +93,9 @@ public class Detector : MonoBehaviour {
         hitsThisFrame.Clear();
         float factor = 360f / rays;
 
-        // The `<=` makes 360° run as well, repeating the 0° ray. With 12 rays the step is 30° and
-        // 13 casts run. When rays is 0, the step is infinity and only the 0° ray is cast.
-        for (float deg = 0; deg <= 360; deg += factor) {
+        // With 12 rays the step is 30° and 12 casts run. When rays is 0, the step is infinity and
+        // only the 0° ray is cast.
+        for (float deg = 0; deg < 360; deg += factor) {
             Vector3 forward = transform.forward.normalized;
             Vector3 dir = Quaternion.Euler(0, deg, 0) * forward.normalized;
 
