@@ -19,7 +19,9 @@ public class Eventbus {
 
     public void Publish<T>(object sender, T e) {
         if (handlers.TryGetValue(typeof(T), out var list)) {
+            // Handlers of components that were destroyed, as on a scene load, no longer run.
             foreach (Action<object, T> handler in list.ToArray()) {
+                if (handler.Target is UnityEngine.Object owner && !owner) continue;
                 handler(sender, e);
             }
         }
