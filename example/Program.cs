@@ -16,17 +16,22 @@ public static class Program {
         while ((line = Console.ReadLine()) != null) {
             var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
-            var cars = Object.FindObjectsOfType<CarBehavior>().OrderBy(car => car.GetPlayerNumber()).ToList();
+            // A click or a reload comes in a frame, as in Unity, so that frame runs too.
+            int frames = 1;
+            var keys = new KeyCode[0];
             if (words[0] == "click") {
                 typeof(UIManager).GetMethod(words[1]).Invoke(Object.FindObjectOfType<UIManager>(), null);
             } else if (words[0] == "reload") {
-                cars[0].reloadScene();
+                Object.FindObjectsOfType<CarBehavior>().Single(car => car.GetPlayerNumber() == 0).reloadScene();
             } else if (words[0] == "difficulty") {
                 Difficulty.Instance.SetDifficulty(int.Parse(words[1]));
+                frames = 0;
             } else {
-                TrackScene.Frames(int.Parse(words[0]), words.Skip(1).Select(Enum.Parse<KeyCode>).ToArray());
+                frames = int.Parse(words[0]);
+                keys = words.Skip(1).Select(Enum.Parse<KeyCode>).ToArray();
             }
 
+            TrackScene.Frames(frames, keys);
             Print();
         }
     }

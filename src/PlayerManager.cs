@@ -23,7 +23,7 @@ public class PlayerManager : MonoBehaviour {
         cars.ForEach(car => Destroy(car.gameObject));
         cars.Clear();
         for (int i = 0; i < playerCount; i++) {
-            var position = carPrefab.transform.position + Vector3.right * 3f * i;
+            var position = carPrefab.transform.position + Vector3.right * 4f * i;
             var car = Instantiate(carPrefab, position, carPrefab.transform.rotation, null).GetComponent<CarBehavior>();
             car.SetPlayerNumber(i);
             car.SetControls(leftKeys[i], rightKeys[i]);
