@@ -76,7 +76,7 @@ namespace UnityEngine {
 
         /// <summary>Calls the message on each enabled component of the object, if it is active.</summary>
         internal static void SendMessage(GameObject target, string message, object argument) {
-            Live().Where(b => b.gameObject == target).ToList().ForEach(b => Send(b, message, argument));
+            target.components.OfType<MonoBehaviour>().ToList().ForEach(b => Send(b, message, argument));
         }
 
         private static void Send(MonoBehaviour b, string message, params object[] arguments) {
