@@ -44,7 +44,8 @@ public class UIManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // Escape does nothing under the finish panel, which has muted and frozen the game itself.
+        if (Input.GetKeyDown(KeyCode.Escape) && !finishedPanel.activeSelf)
         {
             if (escapePanelIsActive == false)
             {

@@ -220,12 +220,16 @@ public class JobTests {
         Assert.True(TrackScene.FinishedPanel.activeSelf);
         Assert.Equal(new[] {"Player 1: 42", "Player 2: " + Totals[1]}, TrackScene.PlayerScores.Select(t => t.text));
         Assert.Equal(0f, Time.timeScale);
+        TrackScene.Frames(1, KeyCode.Escape);
+        TrackScene.Frames(1, KeyCode.Escape);
+        Assert.Equal((0f, false), (Time.timeScale, TrackScene.EscapePanel.activeSelf));
 
         Object.FindObjectOfType<UIManager>().Restart();
         TrackScene.Frames(1);
         Assert.Equal(new[] {0f, 0f}, Totals);
         Assert.Equal(2, Object.FindObjectsOfType<CarBehavior>().Length);
-        Assert.Equal((1f, false), (Time.timeScale, TrackScene.FinishedPanel.activeSelf));
+        TrackScene.Mixer.GetFloat("volume", out float volume);
+        Assert.Equal((1f, false, 0f), (Time.timeScale, TrackScene.FinishedPanel.activeSelf, volume));
 
         Object.FindObjectOfType<UIManager>().LoadMenu();
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
