@@ -8,12 +8,12 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The jobs, through the track scene as the example lays it out and the frame loop.
+/// The game played through the track scene as the example lays it out, frame by frame.
 /// </summary>
-public class JobTests {
+public class TrackSceneTests {
     private readonly StringWriter log = new StringWriter();
 
-    public JobTests() {
+    public TrackSceneTests() {
         Console.SetOut(log);
         Time.timeScale = 1;
         Difficulty.Instance.SetDifficulty(0);
