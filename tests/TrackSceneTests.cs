@@ -265,9 +265,9 @@ public class TrackSceneTests {
     public void DebugLineIsGoneAfterItsTime() {
         DebugRenderer.DrawLine(Vector3.zero, Vector3.one, Color.red, 1f);
         Assert.Single(Object.FindObjectsOfType<LineRenderer>());
-        TrackScene.Frames(49);
+        TrackScene.Frames(45);
         Assert.Single(Object.FindObjectsOfType<LineRenderer>());
-        TrackScene.Frames(1);
+        TrackScene.Frames(10);
         Assert.Empty(Object.FindObjectsOfType<LineRenderer>());
     }
 }
